@@ -266,8 +266,8 @@ namespace PrimalCombat
             // ── Stamina regen ────────────────────────────────────────────────
             if (staminaBar < 1f)
             {
-                // Regen is added every tick while the bar is below full, clamped at 1.
-                staminaBar = Mathf.Min(staminaBar + StaminaRegenRate, 1f);
+                // An empty bar is checked before the regen, which is added every tick while the
+                // bar is below full, clamped at 1.
                 if (staminaBar <= 0f && !IsExhausted)
                 {
                     staminaBar = 0f;
@@ -276,6 +276,7 @@ namespace PrimalCombat
                         MoteMaker.ThrowText(pawn.TrueCenter(), pawn.Map,
                             "PC_StaminaExhausted".Translate((NamedArgument)5), 2f);
                 }
+                staminaBar = Mathf.Min(staminaBar + StaminaRegenRate, 1f);
             }
 
             // ── AI dash ──────────────────────────────────────────────────────

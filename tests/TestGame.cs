@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using RimWorld;
 using UnityEngine;
 using Verse;
@@ -43,6 +44,10 @@ namespace PrimalCombat.Tests
             Find.CurrentMap.Spawn(pawn, new Vector3(Find.CurrentMap.things.Count, 0f, 0f));
             return pawn;
         }
+
+        // The pawn's gizmo whose label starts with the text, as the player sees it.
+        public static Command_Action Button(Pawn pawn, string label) =>
+            pawn.GetGizmos().OfType<Command_Action>().First(g => g.defaultLabel.StartsWith(label));
 
         public static void Ticks(int count)
         {
