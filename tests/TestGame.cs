@@ -28,9 +28,9 @@ namespace PrimalCombat.Tests
         public static ThingDef Def(string defName) => DefDatabase<ThingDef>.GetNamed(defName);
 
         // A new game with one drafted Human pawn of the faction spawned on the map.
-        public static Pawn NewGame(Faction faction, int skillLevel = 0)
+        public static Pawn NewGame(Faction faction, int skillLevel = 0, int gameStartAbsTick = 0)
         {
-            Find.NewGame();
+            Find.NewGame(gameStartAbsTick);
             DebugSettings.godMode = false;
             Rand.Seed = 1;
             return Spawn(faction, skillLevel);
