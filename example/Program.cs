@@ -35,8 +35,8 @@ for (int tick = 1; tick <= 1200; tick++)
     Find.TickManager.DoSingleTick();
     if (tick % 30 == 0)
     {
-        raider.TakeDamage(new DamageInfo(1f, colonist));
-        colonist.TakeDamage(new DamageInfo(1f, raider));
+        raider.TakeDamage(new DamageInfo(1f, colonist, colonist.def));
+        colonist.TakeDamage(new DamageInfo(1f, raider, raider.def));
     }
     if (tick % 45 == 0)
     {
@@ -52,7 +52,7 @@ Button("DEV: Reset Dash Cooldown").ProcessInput();
 Button("DEV: Max Dash Mastery").ProcessInput();
 if (comp.berserkerBar >= 1f) Button("Berserker ready").ProcessInput();
 Button("Dash").ProcessInput();
-DamageWorker.DamageResult blocked = colonist.TakeDamage(new DamageInfo(5f, raider));
+DamageWorker.DamageResult blocked = colonist.TakeDamage(new DamageInfo(5f, raider, raider.def));
 Console.WriteLine($"Hit inside the dash window dealt {blocked.totalDamageDealt} damage");
 for (int tick = 0; tick < 200; tick++)
     Find.TickManager.DoSingleTick();

@@ -343,7 +343,7 @@ namespace PrimalCombat
             staminaBar        = Mathf.Max(0f, staminaBar - DashStaminaCost);
 
             // PC_DashBurst carries the dash effect for the duration of the window; ExpireDash
-            // removes it.
+            // or the blocked hit that closes the window removes it.
             Pawn.health.AddHediff(PrimalCombatDefOf.PC_DashBurst);
 
             if (Pawn.Map != null)
@@ -369,7 +369,9 @@ namespace PrimalCombat
 
         public void NotifyDashBlocked()
         {
-            // This hook only awards 15 XP and shows text; it does not close the open window.
+            // The TakeDamage prefix has already closed the window; this hook removes the burst
+            // hediff, awards 15 XP and shows text.
+            RemoveDashBurst();
             dashXP = Mathf.Min(dashXP + DashXpPerBlock, DashXpMax);
             if (Pawn.Map != null)
                 MoteMaker.ThrowText(Pawn.TrueCenter(), Pawn.Map,

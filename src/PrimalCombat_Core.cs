@@ -52,11 +52,12 @@ namespace PrimalCombat
 
             float bonus = comp.DashDodgeBonus;
             // With no bonus the vanilla result is left untouched, so the cap is applied only while
-            // a bonus is in effect. Example: 0.30 + 0.25 gives min(0.55, 0.50) = 0.50.
+            // a bonus is in effect. Example: 0.30 + 0.25 gives min(0.55, 0.50) = 0.50; a base
+            // already above the cap is kept.
             if (bonus <= 0f) return;
 
             // Aplica el bonus limitado al cap vanilla del 50%
-            __result = Mathf.Min(__result + bonus, VanillaDodgeCap);
+            __result = Mathf.Max(__result, Mathf.Min(__result + bonus, VanillaDodgeCap));
         }
     }
 
@@ -91,7 +92,8 @@ namespace PrimalCombat
 
             if (!(__instance is Pawn target)) return;
 
-            // A null weapon, such as an unarmed attack, yields false and is treated as melee.
+            // A melee hit always carries a weapon (an unarmed attack carries the attacker's own
+            // def); damage with none, such as fire or an explosion, is neither ranged nor melee.
             bool isRanged = dinfo.Weapon?.IsRangedWeapon ?? false;
 
             if (isRanged)
@@ -102,7 +104,7 @@ namespace PrimalCombat
                 // credited.
                 shooter?.GetComp<CompPrimalCombat>()?.OnRangedHit();
             }
-            else
+            else if (dinfo.Weapon != null)
             {
                 // Hit melee recibido
                 target.GetComp<CompPrimalCombat>()?.OnMeleeHitReceived();

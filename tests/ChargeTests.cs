@@ -15,8 +15,8 @@ namespace PrimalCombat.Tests
             var comp = colonist.GetComp<CompPrimalCombat>();
             for (int i = 0; i < 21; i++)
             {
-                colonist.TakeDamage(new DamageInfo(1f, raider));
-                raider.TakeDamage(new DamageInfo(1f, colonist));
+                colonist.TakeDamage(new DamageInfo(1f, raider, raider.def));
+                raider.TakeDamage(new DamageInfo(1f, colonist, colonist.def));
             }
 
             Assert.True(raider.GetComp<CompPrimalCombat>().berserkerActive);
@@ -53,11 +53,12 @@ namespace PrimalCombat.Tests
         }
 
         [Fact]
-        public void AHitThatDealsNoDamageChargesNothing()
+        public void AHitThatDealsNoDamageOrCarriesNoWeaponChargesNothing()
         {
             Pawn colonist = NewGame(Faction.OfPlayer);
             Pawn raider = Spawn(new Faction("Raiders"));
-            colonist.TakeDamage(new DamageInfo(0f, raider));
+            colonist.TakeDamage(new DamageInfo(0f, raider, raider.def));
+            colonist.TakeDamage(new DamageInfo(5f, raider));
             Assert.Equal(0f, colonist.GetComp<CompPrimalCombat>().berserkerBar);
             Assert.Equal(0f, raider.GetComp<CompPrimalCombat>().berserkerBar);
         }

@@ -19,12 +19,13 @@ namespace PrimalCombat.Tests
             Assert.Equal(5f, comp.dashXP);
             Assert.True(pawn.health.hediffSet.HasHediff(PrimalCombatDefOf.PC_DashBurst));
             Assert.Equal("Dash (3s)", Button(pawn, "Dash").defaultLabel);
-            Assert.Equal(0f, pawn.TakeDamage(new DamageInfo(5f, raider)).totalDamageDealt);
+            Assert.Equal(0f, pawn.TakeDamage(new DamageInfo(5f, raider, raider.def)).totalDamageDealt);
             Assert.Equal(0f, pawn.health.hediffSet.PainTotal);
+            Assert.False(pawn.health.hediffSet.HasHediff(PrimalCombatDefOf.PC_DashBurst));
             Assert.Equal(20f, comp.dashXP);
             Assert.Equal(0f, comp.berserkerBar);
             Assert.Equal(0f, raider.GetComp<CompPrimalCombat>().berserkerBar);
-            Assert.Equal(5f, pawn.TakeDamage(new DamageInfo(5f, raider)).totalDamageDealt);
+            Assert.Equal(5f, pawn.TakeDamage(new DamageInfo(5f, raider, raider.def)).totalDamageDealt);
         }
 
         [Fact]

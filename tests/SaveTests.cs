@@ -12,7 +12,7 @@ namespace PrimalCombat.Tests
         {
             Pawn pawn = NewGame(Faction.OfPlayer);
             Pawn raider = Spawn(new Faction("Raiders"));
-            pawn.TakeDamage(new DamageInfo(1f, raider));
+            pawn.TakeDamage(new DamageInfo(1f, raider, raider.def));
             pawn.GetComp<CompPrimalCombat>().deadeyeBar = 1f;
             Button(pawn, "Deadeye ready").ProcessInput();
             Ticks(10);
