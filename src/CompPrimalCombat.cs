@@ -238,27 +238,26 @@ namespace PrimalCombat
             // regenerates until the pawn is spawned again.
             if (pawn.Dead || !pawn.Spawned) return;
 
-            // Despite its name, this holds TicksGame, which every timer here except the dash
-            // cooldown is measured in.
-            int tickAbs = Find.TickManager.TicksGame;
+            // Every timer here except the dash cooldown is measured in TicksGame.
+            int ticksGame = Find.TickManager.TicksGame;
 
             // ── Survival Instinct ────────────────────────────────────────────
-            if ((tickAbs + tickOffset) % SurvivalCheckInterval == 0)
+            if ((ticksGame + tickOffset) % SurvivalCheckInterval == 0)
                 TryTriggerSurvivalInstinct();
 
             // ── Expirar dash ─────────────────────────────────────────────────
-            if (dashBlockActive && tickAbs >= dashActivatedTick + DashWindowTicks)
+            if (dashBlockActive && ticksGame >= dashActivatedTick + DashWindowTicks)
                 ExpireDash();
 
             // ── Expirar miniarcos ────────────────────────────────────────────
-            if (berserkerActive && tickAbs >= berserkerEndTick)
+            if (berserkerActive && ticksGame >= berserkerEndTick)
                 DeactivateBerserker();
 
             if (deadeyeActive)
             {
                 // Running out of shots or reaching 3600 ticks after activation ends deadeye,
                 // whichever comes first.
-                bool expired = tickAbs >= deadeyeStartTick + DeadeyeTimeoutTicks;
+                bool expired = ticksGame >= deadeyeStartTick + DeadeyeTimeoutTicks;
                 if (deadeyeShotsRemaining <= 0 || expired)
                     DeactivateDeadeye();
             }
@@ -280,7 +279,7 @@ namespace PrimalCombat
             }
 
             // ── AI dash ──────────────────────────────────────────────────────
-            if ((tickAbs + tickOffset) % 73 == 0)
+            if ((ticksGame + tickOffset) % 73 == 0)
                 TryAIDash();
         }
 
