@@ -273,7 +273,7 @@ namespace PrimalCombat
                     pawn.health.AddHediff(PrimalCombatDefOf.PC_Exhausted);
                     if (pawn.Map != null)
                         MoteMaker.ThrowText(pawn.TrueCenter(), pawn.Map,
-                            "PC_StaminaExhausted".Translate((NamedArgument)5), 2f);
+                            "PC_StaminaExhausted".Translate(5), 2f);
                 }
                 staminaBar = Mathf.Min(staminaBar + StaminaRegenRate, 1f);
             }
@@ -541,7 +541,7 @@ namespace PrimalCombat
                     exhaustedSecs = Mathf.Max(0, Mathf.CeilToInt(comp.ticksToDisappear / 60f));
             }
             string staminaLabel = exhausted
-                ? "PC_StaminaExhausted".Translate((NamedArgument)exhaustedSecs).ToString()
+                ? "PC_StaminaExhausted".Translate(exhaustedSecs).ToString()
                 : "PC_StaminaBar".Translate().ToString();
             // The stamina bar only displays a value: it is disabled with an empty action, and
             // shows red when exhausted and yellow otherwise. The Order values from -3 to 0 place
@@ -553,9 +553,9 @@ namespace PrimalCombat
                 barColor      = exhausted ? new Color(0.9f, 0.2f, 0.1f) : new Color(0.95f, 0.75f, 0.1f),
                 defaultLabel  = $"{staminaLabel} Lv.{DashLevel}",
                 defaultDesc   = "PC_StaminaDesc".Translate(
-                    (NamedArgument)DashLevel,
-                    (NamedArgument)Mathf.RoundToInt(DashDodgeBonus * DashXpPerLevel),
-                    (NamedArgument)StaminaRegenSeconds).ToString(),
+                    DashLevel,
+                    Mathf.RoundToInt(DashDodgeBonus * DashXpPerLevel),
+                    StaminaRegenSeconds).ToString(),
                 icon          = ContentFinder<Texture2D>.Get("UI/PC_Dash", false) ?? ContentFinder<Texture2D>.Get("UI/Commands/Draft"),
                 action        = () => {},
                 Disabled      = true,
@@ -568,16 +568,16 @@ namespace PrimalCombat
             // ready, and otherwise the cooldown seconds, rounded up and clamped at 0.
             string dashLabel = dashBlockActive
                 ? "PC_DashActive".Translate(
-                    (NamedArgument)Mathf.CeilToInt((dashActivatedTick + DashWindowTicks - Find.TickManager.TicksGame) / 60f)).ToString()
+                    Mathf.CeilToInt((dashActivatedTick + DashWindowTicks - Find.TickManager.TicksGame) / 60f)).ToString()
                 : DashReady ? "PC_Dash".Translate().ToString()
-                            : "PC_DashCooldown".Translate((NamedArgument)Mathf.Max(0, cd)).ToString();
+                            : "PC_DashCooldown".Translate(Mathf.Max(0, cd)).ToString();
 
             // The button is disabled during the cooldown, during an open window, on low stamina or
             // on exhaustion. The reason shown follows the priority exhaustion, low stamina, open
             // window, and then cooldown as the fallback.
             bool dashDisabled = !DashReady || dashBlockActive || !HasStamina || exhausted;
             string dashDisabledReason = exhausted
-                ? "PC_StaminaExhausted".Translate((NamedArgument)exhaustedSecs).ToString()
+                ? "PC_StaminaExhausted".Translate(exhaustedSecs).ToString()
                 : !HasStamina ? "PC_StaminaLow".Translate().ToString()
                 : dashBlockActive ? "PC_DashBlockActive".Translate().ToString()
                 : "PC_DashOnCooldown".Translate().ToString();
@@ -591,9 +591,9 @@ namespace PrimalCombat
                 barColor     = new Color(0.15f, 0.8f, 0.3f),
                 defaultLabel = dashLabel,
                 defaultDesc  = "PC_DashDesc".Translate(
-                    (NamedArgument)DashLevel,
-                    (NamedArgument)Mathf.RoundToInt(DashDodgeBonus * DashXpPerLevel),
-                    (NamedArgument)(DashCooldownTicks / 60)).ToString(),
+                    DashLevel,
+                    Mathf.RoundToInt(DashDodgeBonus * DashXpPerLevel),
+                    DashCooldownTicks / 60).ToString(),
                 icon         = ContentFinder<Texture2D>.Get("UI/PC_Dash", false) ?? ContentFinder<Texture2D>.Get("UI/Commands/Draft"),
                 action       = () => TryActivateDash(),
                 Disabled     = dashDisabled,
@@ -611,11 +611,11 @@ namespace PrimalCombat
                 : 0;
 
             string berserkerLabel = berserkerActive
-                ? "PC_BerserkerTimer".Translate((NamedArgument)berserkerSecs).ToString()
+                ? "PC_BerserkerTimer".Translate(berserkerSecs).ToString()
                 : berserkerReady ? "PC_BerserkerReady".Translate().ToString()
                 : "PC_BerserkerBar".Translate().ToString();
 
-            string berserkerDesc = "PC_BerserkerBarDesc".Translate((NamedArgument)meleeLevel).ToString();
+            string berserkerDesc = "PC_BerserkerBarDesc".Translate(meleeLevel).ToString();
 
             // The bar is highlighted both while the mode runs and while a full charge waits for
             // the button.
@@ -630,7 +630,7 @@ namespace PrimalCombat
                 action     = berserkerReady ? (Action)(() => TryActivateBerserker()) : () => {},
                 Disabled   = !berserkerReady,
                 disabledReason = berserkerActive
-                    ? "PC_BerserkerTimer".Translate((NamedArgument)berserkerSecs).ToString()
+                    ? "PC_BerserkerTimer".Translate(berserkerSecs).ToString()
                     : "PC_BerserkerNotReady".Translate().ToString(),
                 Order      = -1f
             };
@@ -644,15 +644,15 @@ namespace PrimalCombat
                 : 0;
 
             string deadeyeLabel = deadeyeActive
-                ? "PC_DeadeyeTimer".Translate((NamedArgument)deadeyeShotsRemaining, (NamedArgument)deadeyeSecs).ToString()
+                ? "PC_DeadeyeTimer".Translate(deadeyeShotsRemaining, deadeyeSecs).ToString()
                 : deadeyeReady ? "PC_DeadeyeReady".Translate().ToString()
                 : "PC_DeadeyeBar".Translate().ToString();
 
             // While the mode runs, the description switches to shots left and seconds left;
             // otherwise it shows the shooting level.
             string deadeyeDesc = deadeyeActive
-                ? "PC_DeadeyeBarDescActive".Translate((NamedArgument)deadeyeShotsRemaining, (NamedArgument)deadeyeSecs).ToString()
-                : "PC_DeadeyeBarDesc".Translate((NamedArgument)shootLevel).ToString();
+                ? "PC_DeadeyeBarDescActive".Translate(deadeyeShotsRemaining, deadeyeSecs).ToString()
+                : "PC_DeadeyeBarDesc".Translate(shootLevel).ToString();
 
             yield return new Command_PrimalBar
             {
@@ -665,7 +665,7 @@ namespace PrimalCombat
                 action     = deadeyeReady ? (Action)(() => TryActivateDeadeye()) : () => {},
                 Disabled   = !deadeyeReady,
                 disabledReason = deadeyeActive
-                    ? "PC_DeadeyeTimer".Translate((NamedArgument)deadeyeShotsRemaining, (NamedArgument)deadeyeSecs).ToString()
+                    ? "PC_DeadeyeTimer".Translate(deadeyeShotsRemaining, deadeyeSecs).ToString()
                     : "PC_DeadeyeNotReady".Translate().ToString(),
                 Order      = 0f
             };
