@@ -43,7 +43,7 @@ namespace PrimalCombat
         /// The cap equals DashXpPerLevel times DashMaxLevel (100 × 20), so XP stops exactly where
         /// DashLevel reaches 20.
         /// </summary>
-        private const float DashXpMax        = 2000f;
+        public const float DashXpMax         = 2000f;
         private const float DashXpPerLevel   = 100f;
 
         private const int   DashMaxLevel     = 20;
@@ -72,8 +72,7 @@ namespace PrimalCombat
         private const float BerserkerFillGiven    = 0.07f;
         /// <summary>
         /// Berserker charge per melee hit dealt and per melee hit taken; without doubling, 15 dealt
-        /// hits or 20 taken hits fill the bar. The received value is also reused as the deadeye
-        /// charge per ranged hit and as the minimum severity of both mode hediffs.
+        /// hits or 20 taken hits fill the bar.
         /// </summary>
         private const float BerserkerFillReceived = 0.05f;
         private const int   BerserkerDurationMin  = 300;  // 5s
@@ -298,7 +297,7 @@ namespace PrimalCombat
 
             // Pain from 0.40 to 1.0 maps linearly onto a base chance from 0.10 to 0.40; pain of
             // 0.70 gives t = 0.5 and a chance of 0.25.
-            float painFactor   = Mathf.Lerp(0.10f, SurvivalPainMin, (pain - SurvivalPainMin) / (1f - SurvivalPainMin));
+            float painFactor   = Mathf.Lerp(0.10f, 0.40f, (pain - SurvivalPainMin) / (1f - SurvivalPainMin));
             // Factor de correlación con skills: máx +16% total a nivel 20 de cada skill
             int meleeLevel = pawn.skills?.GetSkill(SkillDefOf.Melee)?.Level ?? 0;
             int shootLevel = pawn.skills?.GetSkill(SkillDefOf.Shooting)?.Level ?? 0;
@@ -381,9 +380,9 @@ namespace PrimalCombat
         {
             if (!HasStamina) return;
             // CompTick runs this every 73 ticks for every spawned pawn, player colonists included.
-            // With pain above 0.25 it tries a dash with a chance of 0.3 (the StaminaCostMax
-            // value), and TryActivateDash still enforces the cooldown and the window.
-            if (Pawn.health.hediffSet.PainTotal > 0.25f && Rand.Chance(StaminaCostMax))
+            // With pain above 0.25 it tries a dash with a chance of 0.3, and TryActivateDash
+            // still enforces the cooldown and the window.
+            if (Pawn.health.hediffSet.PainTotal > 0.25f && Rand.Chance(0.3f))
                 TryActivateDash();
         }
 
@@ -431,7 +430,7 @@ namespace PrimalCombat
 
             // Severity follows melee skill with a floor of 0.05. Level 10 gives a severity of 0.5
             // and a duration of 300 + 900 × 0.5 = 750 ticks.
-            float severity      = Mathf.Max(BerserkerFillReceived, level / 20f);
+            float severity      = Mathf.Max(0.05f, level / 20f);
             int   durationTicks = Mathf.RoundToInt(
                 Mathf.Lerp(BerserkerDurationMin, BerserkerDurationMax, level / 20f));
             berserkerEndTick    = Find.TickManager.TicksGame + durationTicks;
@@ -464,9 +463,9 @@ namespace PrimalCombat
         {
             if (deadeyeActive) return;
             int level = Pawn.skills?.GetSkill(SkillDefOf.Shooting)?.Level ?? 0;
-            // Deadeye charges by the received-melee amount, 0.05 per ranged hit, so 20 hits fill
-            // it without doubling; shooting skill gives up to a 0.10 doubling chance.
-            float amount = BerserkerFillReceived;
+            // Deadeye charges 0.05 per ranged hit, so 20 hits fill it without doubling; shooting
+            // skill gives up to a 0.10 doubling chance.
+            float amount = 0.05f;
             if (Rand.Chance(Mathf.Lerp(0f, 0.10f, level / 20f))) amount *= 2f;
             deadeyeBar = Mathf.Min(deadeyeBar + amount, 1f);
             // As with berserker, only pawns not controlled by the player activate on their own.
@@ -489,7 +488,7 @@ namespace PrimalCombat
             Pawn pawn = Pawn;
             int level = pawn.skills?.GetSkill(SkillDefOf.Shooting)?.Level ?? 0;
 
-            float severity             = Mathf.Max(BerserkerFillReceived, level / 20f);
+            float severity             = Mathf.Max(0.05f, level / 20f);
             // The shot count scales from 3 to 8 with shooting skill; level 12 gives 3 + 5 × 0.6 =
             // 6.
             deadeyeShotsRemaining      = Mathf.RoundToInt(Mathf.Lerp(3f, 8f, level / 20f));
@@ -554,7 +553,7 @@ namespace PrimalCombat
                 defaultLabel  = $"{staminaLabel} Lv.{DashLevel}",
                 defaultDesc   = "PC_StaminaDesc".Translate(
                     DashLevel,
-                    Mathf.RoundToInt(DashDodgeBonus * DashXpPerLevel),
+                    Mathf.RoundToInt(DashDodgeBonus * 100f),
                     StaminaRegenSeconds).ToString(),
                 icon          = ContentFinder<Texture2D>.Get("UI/PC_Dash", false) ?? ContentFinder<Texture2D>.Get("UI/Commands/Draft"),
                 action        = () => {},
@@ -592,7 +591,7 @@ namespace PrimalCombat
                 defaultLabel = dashLabel,
                 defaultDesc  = "PC_DashDesc".Translate(
                     DashLevel,
-                    Mathf.RoundToInt(DashDodgeBonus * DashXpPerLevel),
+                    Mathf.RoundToInt(DashDodgeBonus * 100f),
                     DashCooldownTicks / 60).ToString(),
                 icon         = ContentFinder<Texture2D>.Get("UI/PC_Dash", false) ?? ContentFinder<Texture2D>.Get("UI/Commands/Draft"),
                 action       = () => TryActivateDash(),

@@ -145,7 +145,7 @@ namespace PrimalCombat
             {
                 // Overwrites rather than adds, so pressing the button again leaves the same XP
                 // value.
-                comp.dashXP = 2000f;
+                comp.dashXP = CompPrimalCombat.DashXpMax;
                 Messages.Message("[PC] Dash maestria maxima: " + pawn.LabelShort, MessageTypeDefOf.NeutralEvent, false);
             };
             maxMastery.Order = 95f;
